@@ -57,6 +57,7 @@ namespace SFMCosplayLoaderMod
                 if (t != null)
                 {
                     _byPath[key] = t;
+                    Loaded = true;
                     Plugin.Instance?.Log?.LogInfo($"[Textures] Loaded '{absolutePath}' (flip={flipVertical}).");
                     return t;
                 }

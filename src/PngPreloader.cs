@@ -4,6 +4,7 @@ using BepInEx.Logging;
 using HarmonyLib;
 using Il2CppInterop.Runtime.Injection;
 using System;
+using System.IO;
 using UnityEngine;
 
 namespace SFMCosplayLoaderMod
@@ -22,6 +23,8 @@ namespace SFMCosplayLoaderMod
 
         private void Start()
         {
+            foreach (var file in Directory.GetFiles(PluginDir, "*.png", SearchOption.AllDirectories))
+                PngBank.LoadPngAtPath(file);
         }
     }
 }
