@@ -10,15 +10,15 @@ namespace SFMCosplayLoaderMod
     {
         public static Matrix4x4[] BuildFallbackBindposes(Transform[] bones, Transform? targetRoot)
         {
-            var o = new Matrix4x4[bones.Length];
+            var bindposes = new Matrix4x4[bones.Length];
             var rootLtoW = targetRoot ? targetRoot.localToWorldMatrix : Matrix4x4.identity;
             for (int i = 0; i < bones.Length; i++)
             {
                 var b = bones[i];
                 var boneWtoL = b ? b.worldToLocalMatrix : Matrix4x4.identity;
-                o[i] = boneWtoL * rootLtoW;
+                bindposes[i] = boneWtoL * rootLtoW;
             }
-            return o;
+            return bindposes;
         }
 
         public static bool DetectControlParents(Transform? armatureRoot)
